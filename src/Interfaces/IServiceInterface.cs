@@ -14,8 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Description;
-using IXVEVO.SupportFramework.Common.Analysis;
-using IXVEVO.SupportFramework.Common.Collections;
 using IXVEVO.SupportFramework.Common.Devices;
 using IXVEVO.SupportFramework.Common.HPSAIssues;
 using Microsoft.Win32;

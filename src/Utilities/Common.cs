@@ -3,7 +3,6 @@
  */
 using System.ServiceProcess;
 using System.Management;
-using IXVEVO.SupportFramework.Configurations.Settings;
 using System.Security.Cryptography;
 using System.Security;
 

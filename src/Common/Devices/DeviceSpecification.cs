@@ -1,0 +1,12 @@
+/*
+ * Device data carried across the service contract; the client only passes it on.
+ */
+using System.Runtime.Serialization;
+
+namespace IXVEVO.SupportFramework.Common.Devices
+{
+    [DataContract]
+    public class DeviceSpecification
+    {
+    }
+}
