@@ -1,6 +1,9 @@
 using IXVEVO.SupportFramework.ServiceManager.Interfaces;
 using Xunit;
 
+// The library keeps its session and debug log in static state, so test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IXVEVO.SupportFramework.ServiceManager.Tests
 {
     public class ServiceInterfaceTests

@@ -7,6 +7,7 @@ using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
+using Microsoft.Win32.SafeHandles;
 using IXVEVO.SupportFramework.ServiceManager.Utilities;
 
 namespace IXVEVO.SupportFramework.Common.Utilities
@@ -72,6 +73,14 @@ namespace IXVEVO.SupportFramework.Common.Utilities
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The pipe's handle, through which the service end asks which process its client is.
+        /// </summary>
+        internal SafePipeHandle Handle
+        {
+            get { return _stream.SafePipeHandle; }
         }
 
         public void ReleaseHandle()
