@@ -14,7 +14,6 @@ using System.Text;
 using System.Threading;
 using IXVEVO.SupportFramework.Common.Utilities;
 using IXVEVO.SupportFramework.ServiceManager.Interfaces;
-using IXVEVO.SupportFramework.ServiceManager.Protect;
 using IXVEVO.SupportFramework.ServiceManager.Utilities;
 using Microsoft.Win32.SafeHandles;
 
@@ -115,7 +114,9 @@ namespace SupportServiceStandIn
             }
             string token = Guid.NewGuid().ToString("N");
             ClientTokens[clientId] = token;
-            using (var aes = new RijndaelManaged { Key = DecryptUtil.GetKey(caller.Key, caller.Value, clientId.ToString()), Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7 })
+            // The key that DecryptUtil.DecryptString reads in the client's process.
+            using (SHA256 sha = SHA256.Create())
+            using (var aes = new RijndaelManaged { Key = sha.ComputeHash(Encoding.UTF8.GetBytes((caller.Key.ToLowerInvariant() + caller.Value.ToString() + clientId.ToString()).Replace('c', 'd').Replace('e', 'c'))), Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7 })
             using (ICryptoTransform encryptor = aes.CreateEncryptor())
             {
                 byte[] plain = Encoding.UTF8.GetBytes(token);

@@ -13,17 +13,20 @@ namespace IXVEVO.SupportFramework.ServiceManager.Protect
         {
             try
             {
-                using (RijndaelManaged aes = new RijndaelManaged())
+                using (SHA256 sha = SHA256.Create())
                 {
-                    aes.Key = GetKey(Assembly.GetEntryAssembly().Location, Process.GetCurrentProcess().Id, key);
-                    aes.Mode = CipherMode.ECB;
-                    aes.Padding = PaddingMode.PKCS7;
-                    byte[] cipherBytes = Convert.FromBase64String(cipher);
-
-                    using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                    using (RijndaelManaged aes = new RijndaelManaged())
                     {
-                        byte[] plain = decryptor.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
-                        return Encoding.UTF8.GetString(plain);
+                        aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes((Assembly.GetEntryAssembly().Location.ToLowerInvariant() + Process.GetCurrentProcess().Id.ToString() + key).Replace('c', 'd').Replace('e', 'c')));
+                        aes.Mode = CipherMode.ECB;
+                        aes.Padding = PaddingMode.PKCS7;
+                        byte[] cipherBytes = Convert.FromBase64String(cipher);
+
+                        using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                        {
+                            byte[] plain = decryptor.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
+                            return Encoding.UTF8.GetString(plain);
+                        }
                     }
                 }
             }
@@ -37,18 +40,6 @@ namespace IXVEVO.SupportFramework.ServiceManager.Protect
             }
 
             return string.Empty;
-        }
-
-        /// <summary>
-        /// The AES key of a token meant for the process whose entry assembly is at path, with
-        /// process id pid, and for the given key (the client id).
-        /// </summary>
-        internal static byte[] GetKey(string path, int pid, string key)
-        {
-            using (SHA256 sha = SHA256.Create())
-            {
-                return sha.ComputeHash(Encoding.UTF8.GetBytes((path.ToLowerInvariant() + pid.ToString() + key).Replace('c', 'd').Replace('e', 'c')));
-            }
         }
     }
 }
