@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using IXVEVO.SupportFramework.Common.Utilities;
@@ -33,6 +34,16 @@ namespace IXVEVO.SupportFramework.ServiceManager.Tests
             }
         }
 
+        // Mono cannot write a fault whose code has no name, as FaultException(string) makes it, so
+        // the text that the client would get is read from the fault the message's body holds.
+        static string SentText(Message fault)
+        {
+            const BindingFlags Field = BindingFlags.NonPublic | BindingFlags.Instance;
+            object body = fault.GetType().GetField("body", Field).GetValue(fault);
+            var messageFault = (MessageFault)body.GetType().GetField("fault", Field).GetValue(body);
+            return messageFault.Reason.GetMatchingTranslation().Text;
+        }
+
         [Fact]
         public void HandleErrorLogsAndLeavesFaultExceptionsToWcf()
         {
@@ -58,8 +69,12 @@ namespace IXVEVO.SupportFramework.ServiceManager.Tests
             handler.ProvideFault(Thrown(new InvalidOperationException("disk is gone", Thrown(new IOException("inner cause")))), MessageVersion.Soap12WSAddressing10, ref fault);
             Assert.True(fault.IsFault);
             Assert.Equal(MessageVersion.Soap12WSAddressing10, fault.Version);
-            // Mono cannot write a fault whose code has no name, as FaultException(string) makes
-            // it, so the text that goes into the fault is read from the log, built the same way.
+            string sent = SentText(fault);
+            Assert.Contains("Message:disk is gone", sent);
+            Assert.Contains("Message:inner cause", sent);
+            Assert.DoesNotContain("Thrown", sent);
+            Assert.DoesNotContain("StackTrace", sent);
+            // The service's own log keeps where the exception was thrown.
             string log = Log();
             Assert.Contains("Method: Thrown", log);
             Assert.Contains("Message:disk is gone", log);

@@ -19,12 +19,18 @@ namespace IXVEVO.SupportFramework.ServiceManager.Tests
 
         public readonly ChannelFactory<IServiceInterface> Factory;
 
-        public StandInHost()
+        public static string FreeAddress()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             string address = "net.tcp://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/HPSA";
             listener.Stop();
+            return address;
+        }
+
+        public StandInHost()
+        {
+            string address = FreeAddress();
             _host.AddServiceEndpoint(typeof(IServiceInterface), new NetTcpBinding(SecurityMode.None), address);
             _host.Open();
             Factory = new ChannelFactory<IServiceInterface>(new NetTcpBinding(SecurityMode.None), address);
@@ -47,9 +53,11 @@ namespace IXVEVO.SupportFramework.ServiceManager.Tests
     public class OperationTests : IClassFixture<StandInHost>
     {
         readonly ServiceInterface _service = ServiceInterface.Instance;
+        readonly StandInHost _host;
 
         public OperationTests(StandInHost host)
         {
+            _host = host;
             _service._channelFactoryClient = host.Factory;
         }
 
@@ -72,6 +80,20 @@ namespace IXVEVO.SupportFramework.ServiceManager.Tests
             Assert.Equal(2, _service.GetDevicesInfoFromRegistry().Count);
             Assert.False(_service.IsSNValid(""));
             Assert.True(_service.IsSNValid("5CD1234XYZ"));
+        }
+
+        [Fact]
+        public void PCInfoIsFetchedAgainAfterAFailedHandshake()
+        {
+            PCInfo first = _service.GetCurrentPCInfoFromRegistry();
+            Assert.NotNull(first);
+
+            // Nothing listens at this address, so the handshake fails.
+            _service._channelFactoryClient = new ChannelFactory<IServiceInterface>(new NetTcpBinding(SecurityMode.None), StandInHost.FreeAddress());
+            Assert.Null(_service.GetCurrentPCInfoFromRegistry());
+            _service._channelFactoryClient = _host.Factory;
+
+            Assert.NotSame(first, _service.GetCurrentPCInfoFromRegistry());
         }
 
         [Fact]

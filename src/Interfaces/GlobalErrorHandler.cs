@@ -25,7 +25,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 										"Message:{2} {0} " +
 										"StackTrace: {3}",
 										Environment.NewLine,
-										error.TargetSite.Name,
+										error.TargetSite?.Name,
 										error.Message,
 										error.StackTrace);
 				if (error.InnerException != null)
@@ -35,7 +35,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 								  "Message:{2} {0} " +
 								  "StackTrace: {3}",
 								  Environment.NewLine,
-								  error.InnerException.TargetSite.Name,
+								  error.InnerException.TargetSite?.Name,
 								  error.InnerException.Message,
 								  error.InnerException.StackTrace);
 
@@ -73,25 +73,19 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 				return;
 			}
 
+			// The fault goes to the client: it carries the messages, while the methods and stack
+			// traces go only to the service's debug log (LogError above).
 			var err = string.Format(
 									"Exception caught at Service Application GlobalErrorHandler {0} " +
-									"Method: {1} {0} " +
-									"Message:{2} {0} " +
-									"StackTrace: {3}",
+									"Message:{1}",
 									Environment.NewLine,
-									error.TargetSite.Name,
-									error.Message,
-									error.StackTrace);
+									error.Message);
 			if (error.InnerException != null)
 			{
 				err += string.Format(
-							  "{0}InnerException Method: {1} {0} " +
-							  "Message:{2} {0} " +
-							  "StackTrace: {3}",
+							  "{0}InnerException Message:{1}",
 							  Environment.NewLine,
-							  error.InnerException.TargetSite.Name,
-							  error.InnerException.Message,
-							  error.InnerException.StackTrace);
+							  error.InnerException.Message);
 
 			}
 
@@ -131,9 +125,9 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 			{
 				handler = (IErrorHandler)Activator.CreateInstance(errorHandlerType);
 			}
-			catch
+			catch (Exception ex)
 			{
-				return;
+				throw new InvalidOperationException("GlobalErrorBehavior cannot use " + errorHandlerType + " as its error handler", ex);
 			}
 
 			foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)

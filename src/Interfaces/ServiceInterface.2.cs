@@ -525,8 +525,9 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
         /// </summary>
         internal bool InitiateClientSession(string messageToServer = "")
         {
-            // The static proxy is replaced. SetClientToken, which may be called during validation,
-            // uses this same channel.
+            // The static proxy is closed and replaced. SetClientToken, which may be called during
+            // validation, uses this same channel.
+            Close(_proxyReference);
             _proxyReference = GetHPSAChannel();
 
             // A new GUID for every handshake means two sessions never share an id.
@@ -686,8 +687,9 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 // Every process is enumerated and matched by id. Rows without a path are skipped.
                 string wmiQueryString = "SELECT ExecutablePath, ProcessID FROM Win32_Process";
                 using (var searcher = new System.Management.ManagementObjectSearcher(wmiQueryString))
+                using (var items = searcher.Get())
                 {
-                    foreach (var item in searcher.Get())
+                    foreach (var item in items)
                     {
                         try
                         {
@@ -707,6 +709,10 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                         catch
                         {
                             // Do nothing
+                        }
+                        finally
+                        {
+                            item.Dispose();
                         }
                     }
                 }
@@ -1148,21 +1154,24 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 
         /// <summary>
         /// Closes the channel gracefully when it is usable. If closing throws, the channel is
-        /// aborted instead. Faulted and closing channels are skipped, and a null client does
-        /// nothing.
+        /// aborted instead. Faulted channels are aborted, closing channels are skipped, and a null
+        /// client does nothing.
         /// </summary>
         public static void Close(IServiceInterface client)
         {
             try
             {
                 var clientChannel = client as IClientChannel;
-                // Calling Close on a faulted channel throws, so that state is left for Abort to
-                // handle on the error path.
+                // Calling Close on a faulted channel throws, so that state is aborted instead.
                 if (clientChannel != null && clientChannel.State != CommunicationState.Faulted && clientChannel.State != CommunicationState.Closing)
                 {
                     clientChannel.Close();
                     ((IDisposable)client).Dispose();
                     clientChannel = null;
+                }
+                else if (clientChannel != null && clientChannel.State == CommunicationState.Faulted)
+                {
+                    clientChannel.Abort();
                 }
             }
             catch (Exception e)

@@ -1607,6 +1607,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 
                 if (!Instance.InitiateClientSession(strAction, wcfChannel))
                 {
+                    _isGetCurrentPCInfoExecuting = false;
                     return null;
                 }
 
@@ -1630,8 +1631,8 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 finally
                 {
                     Close(wcfChannel);
-                    // Cleared after each fetch that reaches the try block, so the cache is served
-                    // only while another fetch is in progress.
+                    // Cleared after each fetch, as after a failed handshake above, so the cache is
+                    // served only while another fetch is in progress.
                     _isGetCurrentPCInfoExecuting = false;
                 }
 
@@ -2163,14 +2164,16 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
         /// Handshake in two steps: send a new GUID through StartClientSession, then let
         /// ServiceValidator check it along with messageToServer. It returns the validator's result,
         /// or false if no channel exists or either step throws. Operations pass their action string
-        /// as the message; the getter and the timer pass an empty one.
+        /// as the message; the getter and the timer pass an empty one. A failed handshake closes the
+        /// channel it ran on, since the caller then returns at once.
         /// </summary>
         internal bool InitiateClientSession(string messageToServer = "", IServiceInterface serviceInterface = null)
         {
             if (serviceInterface == null)
             {
                 // Only when no channel is given. Per-operation calls pass their own channel and
-                // leave _proxyReference as it was.
+                // leave _proxyReference as it was. The proxy of an earlier handshake is closed first.
+                Close(_proxyReference);
                 _proxyReference = serviceInterface = GetHPSAChannel();
             }
             // A new GUID for every handshake, so no two handshakes share a temp token.
@@ -2198,6 +2201,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 {
                     DebugLog.LogDebugMessage("Stacktrace: " + ex.StackTrace);
                 }
+                Close(serviceInterface);
                 return false;
             }
 
@@ -2211,6 +2215,10 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                     if (DebugLog.IsDebug)
                     {
                         DebugLog.LogDebugMessage("Valid result sent from server: " + sv.ValidResult);
+                    }
+                    if (!sv.ValidResult)
+                    {
+                        Close(serviceInterface);
                     }
                     return sv.ValidResult;
                 }
@@ -2227,6 +2235,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 }
             }
 
+            Close(serviceInterface);
             return false;
         }
 
@@ -2352,21 +2361,27 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 // Fallback: scan every process through WMI and return the executable path whose
                 // ProcessID matches. Ids are compared as strings, and rows that throw while being
                 // read are skipped.
-                var searcher = new ManagementObjectSearcher("SELECT ExecutablePath, ProcessID FROM Win32_Process");
-                var objects = searcher.Get();
-                foreach (var managementObject in objects)
+                using (var searcher = new ManagementObjectSearcher("SELECT ExecutablePath, ProcessID FROM Win32_Process"))
+                using (var objects = searcher.Get())
                 {
-                    try
+                    foreach (var managementObject in objects)
                     {
-                        var id = managementObject["ProcessID"];
-                        var path = managementObject["ExecutablePath"];
-                        if (path != null && id.ToString() == process.Id.ToString())
+                        try
                         {
-                            return path.ToString();
+                            var id = managementObject["ProcessID"];
+                            var path = managementObject["ExecutablePath"];
+                            if (path != null && id.ToString() == process.Id.ToString())
+                            {
+                                return path.ToString();
+                            }
                         }
-                    }
-                    catch
-                    {
+                        catch
+                        {
+                        }
+                        finally
+                        {
+                            managementObject.Dispose();
+                        }
                     }
                 }
             }
@@ -2835,8 +2850,8 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
         }
 
         /// <summary>
-        /// Releases one channel. A Faulted or Closing channel is left as it is; any other channel
-        /// is closed gracefully and disposed. If closing throws, the channel is aborted and
+        /// Releases one channel. A Faulted channel is aborted and a Closing one is left as it is; any
+        /// other channel is closed gracefully and disposed. If closing throws, the channel is aborted and
         /// disposed instead. A client that is not an IClientChannel is ignored.
         /// </summary>
         public static void Close(IServiceInterface client)
@@ -2849,6 +2864,10 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                     cc.Close();
                     ((IDisposable)client).Dispose();
                     cc = null;
+                }
+                else if (cc != null && cc.State == CommunicationState.Faulted)
+                {
+                    cc.Abort();
                 }
             }
             catch (Exception ex)

@@ -131,12 +131,14 @@ namespace IXVEVO.SupportFramework.ServiceManager.Utilities
                     DebugLog.LogDebugMessage(subject);
                 }
 
-                // vendor hosts
-                if (subject.ToLowerInvariant().Contains("o=vendor corp") ||
-                    subject.ToLowerInvariant().Contains(".vendorcorp.example") ||
-                    subject.ToLowerInvariant().Contains(".vendor.example") ||
-                    subject.ToLowerInvariant().Contains(".vendorcloud.vendornet.example") ||
-                    subject.ToLowerInvariant().Contains(".vendoricloud.example"))
+                // vendor hosts: the subject's organisation, or the domain its common name ends in
+                var names = cert.SubjectName.Decode(X500DistinguishedNameFlags.UseNewLines).ToLowerInvariant().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                var host = Array.Find(names, name => name.StartsWith("cn=")) ?? "";
+                if (Array.IndexOf(names, "o=vendor corp") >= 0 ||
+                    host.EndsWith(".vendorcorp.example") ||
+                    host.EndsWith(".vendor.example") ||
+                    host.EndsWith(".vendorcloud.vendornet.example") ||
+                    host.EndsWith(".vendoricloud.example"))
                 {
                     if (request != null && DebugLog.IsDebug)
                     {

@@ -140,12 +140,14 @@ namespace IXVEVO.SupportFramework.ServiceManager.Utilities
             }
             finally
             {
-                if (_pipe != null)
+                var pipe = Interlocked.Exchange(ref _pipe, null);
+                if (pipe != null)
                 {
-                    _pipe.ReleaseHandle();
-                    _pipe.Dispose();
-                    _pipe = null;
+                    pipe.ReleaseHandle();
+                    pipe.Dispose();
                 }
+                //Every way out, a failed read included, ends the constructor's wait.
+                _validationEvent?.Set();
             }
         }
 
@@ -153,13 +155,14 @@ namespace IXVEVO.SupportFramework.ServiceManager.Utilities
         {
             try
             {
-                if (_pipe != null)
+                var pipe = _pipe;
+                if (pipe != null)
                 {
                     if (DebugLog.IsDebug)
                     {
                         DebugLog.LogDebugMessage("GetServiceToken: " + _messageToServer);
                     }
-                    _pipe.Send(string.IsNullOrEmpty(_messageToServer) ? "Validate" : _messageToServer);
+                    pipe.Send(string.IsNullOrEmpty(_messageToServer) ? "Validate" : _messageToServer);
                 }
             }
             catch (Exception ex)
@@ -175,10 +178,10 @@ namespace IXVEVO.SupportFramework.ServiceManager.Utilities
 
         public void Dispose()
         {
-            if (_pipe != null)
+            var pipe = Interlocked.Exchange(ref _pipe, null);
+            if (pipe != null)
             {
-                _pipe.Dispose();
-                _pipe = null;
+                pipe.Dispose();
             }
             if (_validationEvent != null)
             {
