@@ -557,16 +557,14 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
         }
 
         /// <summary>
-        /// Sends string content for the service to write encrypted at destinationPath. The constant
-        /// SAACTION plays the same role as strAction in the other methods and must be used for both
-        /// the handshake and the token.
+        /// Sends string content for the service to write encrypted at destinationPath.
         /// </summary>
         public void SaveAsEncryptedFile(string fileContent, string destinationPath)
         {
-            const string SAACTION = "SaveAsEncryptedFile";
+            const string strAction = "SaveAsEncryptedFile";
             IServiceInterface wcfChannel = GetHPSAChannel();
 
-            if (!Instance.InitiateClientSession(SAACTION, wcfChannel))
+            if (!Instance.InitiateClientSession(strAction, wcfChannel))
             {
                 return;
             }
@@ -575,7 +573,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
             {
                 if (wcfChannel != null)
                 {
-                    wcfChannel.SaveAsEncryptedFile(fileContent, destinationPath, TokenBuilder.GetToken(ClientUtil.UnprotectToken(ClientInfo), ClientInfo.GetTempToken(SAACTION), SAACTION));
+                    wcfChannel.SaveAsEncryptedFile(fileContent, destinationPath, TokenBuilder.GetToken(ClientUtil.UnprotectToken(ClientInfo), ClientInfo.GetTempToken(strAction), strAction));
                 }
             }
             catch (Exception ex)
@@ -2028,7 +2026,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 
                     var callingProcessName = Process.GetCurrentProcess().ProcessName;
                     // The process id is only used to name the debug log below.
-                    var processor = Process.GetCurrentProcess().Id.ToString();
+                    var processId = Process.GetCurrentProcess().Id.ToString();
 
                     // Processes named in this list keep their current debug log; any other process
                     // gets a log named after itself. For example, process "Tool" with id 4120 logs
@@ -2037,7 +2035,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                     var result = whiteProcessList.Find(s => String.Compare(s, callingProcessName, ignoreCase: true) == 0);
                     if (string.IsNullOrEmpty(result))
                     {
-                        DebugLog.Init("ServiceInterface_" + callingProcessName + "_" + processor);
+                        DebugLog.Init("ServiceInterface_" + callingProcessName + "_" + processId);
                     }
 
                     // StackFrame(1) is the method that read Instance. If its name contains

@@ -427,20 +427,20 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                     // call is refused.
                     if (methodName.ToLowerInvariant().Contains("invoke"))
                     {
-                        string ServiceProcessPath = GetProcessExecutablePath(Process.GetCurrentProcess());
+                        string runningProcessPath = GetProcessExecutablePath(Process.GetCurrentProcess());
                         // Both paths are unescaped and made absolute before comparison, so that
                         // differences in encoding or relative form do not cause false mismatches.
-                        ServiceProcessPath = Uri.UnescapeDataString(Path.GetFullPath(ServiceProcessPath));
+                        runningProcessPath = Uri.UnescapeDataString(Path.GetFullPath(runningProcessPath));
 
                         string thisProcessPath = Assembly.GetEntryAssembly().Location;
                         thisProcessPath = Uri.UnescapeDataString(Path.GetFullPath(thisProcessPath));
 
                         // The comparison ignores case after lowercasing, because Windows file
                         // paths are case-insensitive.
-                        if (thisProcessPath.ToLowerInvariant() != ServiceProcessPath.ToLowerInvariant())
+                        if (thisProcessPath.ToLowerInvariant() != runningProcessPath.ToLowerInvariant())
                         {
                             if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Illegal operation. Calling process (" +
-                                    thisProcessPath + ") is not the same as process invoking method  (" + ServiceProcessPath + ")");
+                                    thisProcessPath + ") is not the same as process invoking method  (" + runningProcessPath + ")");
                             throw new Exception("Invoking methods is not allowed.");
                         }
                     }
@@ -907,7 +907,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
         public void SetAnalysisScheduleFrequncey()
         {
             // Sunday is the fallback in case reading the current day fails.
-            string SetAnalysisScheduleFrequncey = System.DayOfWeek.Sunday.ToString();
+            string dayOfWeek = System.DayOfWeek.Sunday.ToString();
 
             try
             {
@@ -915,31 +915,31 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 switch (currentday)
                 {
                     case System.DayOfWeek.Sunday:
-                        SetAnalysisScheduleFrequncey = System.DayOfWeek.Monday.ToString();
+                        dayOfWeek = System.DayOfWeek.Monday.ToString();
                         break;
 
                     case System.DayOfWeek.Monday:
-                        SetAnalysisScheduleFrequncey = System.DayOfWeek.Tuesday.ToString();
+                        dayOfWeek = System.DayOfWeek.Tuesday.ToString();
                         break;
 
                     case System.DayOfWeek.Tuesday:
-                        SetAnalysisScheduleFrequncey = System.DayOfWeek.Wednesday.ToString();
+                        dayOfWeek = System.DayOfWeek.Wednesday.ToString();
                         break;
 
                     case System.DayOfWeek.Wednesday:
-                        SetAnalysisScheduleFrequncey = System.DayOfWeek.Thursday.ToString();
+                        dayOfWeek = System.DayOfWeek.Thursday.ToString();
                         break;
 
                     case System.DayOfWeek.Thursday:
-                        SetAnalysisScheduleFrequncey = System.DayOfWeek.Friday.ToString();
+                        dayOfWeek = System.DayOfWeek.Friday.ToString();
                         break;
 
                     case System.DayOfWeek.Friday:
-                        SetAnalysisScheduleFrequncey = System.DayOfWeek.Saturday.ToString();
+                        dayOfWeek = System.DayOfWeek.Saturday.ToString();
                         break;
 
                     case System.DayOfWeek.Saturday:
-                        SetAnalysisScheduleFrequncey = System.DayOfWeek.Sunday.ToString();
+                        dayOfWeek = System.DayOfWeek.Sunday.ToString();
                         break;
 
                     default:
@@ -947,12 +947,12 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 }
 
                 // Time and level are passed as null, so only the frequency value is sent.
-                SaveAnaysisSettings(SetAnalysisScheduleFrequncey, null, null);
+                SaveAnaysisSettings(dayOfWeek, null, null);
             }
             catch
             {
                 // If anything above throws, the last value computed is saved anyway.
-                SaveAnaysisSettings(SetAnalysisScheduleFrequncey, null, null);
+                SaveAnaysisSettings(dayOfWeek, null, null);
             }
         }
 
@@ -1351,9 +1351,9 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                 // The request is forwarded only when the entry executable is HPSF.exe in the main
                 // application folder. The path comparison ignores case. Other callers return
                 // silently.
-                var sa = Assembly.GetEntryAssembly().Location;
+                var entryAssemblyPath = Assembly.GetEntryAssembly().Location;
                 var path = SupportAssistantCommon.MainAppPath + "HPSF.exe";
-                if((client != null) && (0 == string.Compare(sa, path, true)))
+                if((client != null) && (0 == string.Compare(entryAssemblyPath, path, true)))
                 {
                     client.DeleteFile(filePath, TokenBuilder.GetToken(ClientUtil.UnprotectToken(ClientInfo), ClientInfo.GetTempToken(token), token));
                 }
