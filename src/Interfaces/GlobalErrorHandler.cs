@@ -132,8 +132,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
 
 			foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)
 			{
-				ChannelDispatcher channelDispatcher = dispatcher as ChannelDispatcher;
-				channelDispatcher.ErrorHandlers.Add(handler);
+				dispatcher.ErrorHandlers.Add(handler);
 			}
 		}
 

@@ -64,8 +64,7 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
                     KeyValuePair<string, string> data = client.GetSpecificHostAndKey(version, TokenBuilder.GetToken(ClientUtil.UnprotectToken(ClientInfo), ClientInfo.GetTempToken(token), token));
                     // The plain-text string from the reply is not cleared. Only the returned copy
                     // is held as a SecureString.
-                    KeyValuePair<string, SecureString> result = new KeyValuePair<string, SecureString>(data.Key, SharedCommon.StringToSecureString(data.Value));
-                    return result;
+                    return new KeyValuePair<string, SecureString>(data.Key, SharedCommon.StringToSecureString(data.Value));
                 }
             }
             catch (System.Exception e)
